@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class BossFightScript : MonoBehaviour
+{
+    // Start is called before the first frame update
+    private void Start()
+    {
+        // AudioManager sets instance in Awake, so it must already exist when this Start runs.
+        AudioManager.instance.PlaybossBattleMusic();
+    }
+
+    // Update is called once per frame
+    private void Update()
+    {
+
+    }
+}

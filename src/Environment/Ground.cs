@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Environment
+{
+    /// <summary>
+    /// Holds no behaviour; present only as a component.
+    /// </summary>
+    public class Ground : MonoBehaviour
+    {
+    }
+}

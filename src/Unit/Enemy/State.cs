@@ -1,0 +1,13 @@
+namespace Unit.Enemy
+{
+    /// <summary>
+    /// States used by enemy units.
+    /// </summary>
+    public enum State
+    {
+        Idle,
+        Chase,
+        Engage,
+        Death,
+    }
+}
