@@ -136,7 +136,7 @@ namespace Unit.Player
             _hp.value = currentHp;
 
             // 关掉所有 Mark，不做状态的存储/删除
-            for (var i = 0; i < 6; ++i)
+            for (var i = 0; i < Marks.Length; ++i)
                 Marks[i].SetActive(false);
 
             // 开启等级可提供数量的 Mark
@@ -259,6 +259,11 @@ namespace Unit.Player
                     if (Input.GetKeyDown(KeyCode.Space))
                     {
                         Jump();
+                    }
+
+                    if (Input.GetKeyDown(KeyCode.K) && !nowDevourCooldown)
+                    {
+                        Devour();
                     }
                 }
 
