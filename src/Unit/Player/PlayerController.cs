@@ -353,8 +353,8 @@ namespace Unit.Player
                         // A boss ends the whole swing: any other targets in range this swing are
                         // not hit.
                         if (boss.invincible) return;
-                        boss.TakeDamageMelee(meleeAttackDamage[_currentAttackTime]);
                         currentExp += boss._marks;
+                        boss.TakeDamageMelee(meleeAttackDamage[_currentAttackTime]);
                         Instantiate(slash, o1.transform.position, o1.transform.rotation);
                         return;
                     }
