@@ -194,6 +194,7 @@ namespace Example
             Body(bullet, RigidbodyType2D.Kinematic);
             var playerBullet = bullet.AddComponent<PlayerBullet>();
             playerBullet.slash = slash;
+            playerBullet.direction = true;
             playerBullet.damage = 15;
             playerBullet.originSpeed = 8;
             playerBullet.maxSpeed = 20;
@@ -282,6 +283,7 @@ namespace Example
             bulletParent.maxSpeed = 6;
             bulletParent.maxRange = 10;
             bulletParent.damage = 10;
+            bulletParent.direction = true;
 
             var go = Obj(name, parent, x, y, "Enemy");
             Body(go);
