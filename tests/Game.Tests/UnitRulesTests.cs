@@ -11,9 +11,6 @@ namespace Game.Tests
     /// </summary>
     public class UnitRulesTests : World
     {
-        private static DamageInfo Hit(EDamageSource source, float damage) =>
-            DamageInfo.DamageInfoConstructor(Player.transform, source, damage);
-
         [Fact]
         public void InvincibleOrDeadUnitTakesNoDamage()
         {

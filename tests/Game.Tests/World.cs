@@ -6,6 +6,8 @@ using Manager;
 using Unit.Enemy;
 using Unit.Player;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using Util;
 using Xunit;
 
 // The engine stand-in keeps static state: one test at a time.
@@ -42,6 +44,10 @@ namespace Game.Tests
 
         protected static PlayerController Player => GameObject.FindWithTag("Player").GetComponent<PlayerController>();
         protected static UIManager Ui => GameManager.Instance.ui;
+        protected static int Scene => SceneManager.GetActiveScene().buildIndex;
+
+        protected static DamageInfo Hit(EDamageSource source, float damage) =>
+            DamageInfo.DamageInfoConstructor(Player.transform, source, damage);
 
         protected static EnemyController Enemy(string name) =>
             Host.Objects.Where(o => o.name == name).Select(o => o.GetComponent<EnemyController>()).First(e => e != null);
