@@ -134,10 +134,6 @@ namespace UnityEngine
         internal bool self = true, kept, dying;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;

@@ -22,6 +22,18 @@ namespace Game.Tests
             return GameObject.FindWithTag("Boss").GetComponent<Boss>();
         }
 
+        /// <summary>A new game, the player beside the melee enemy, and one swing.</summary>
+        private static EnemyController SwingAtMeleeEnemy(int marks, float health = 60)
+        {
+            NewGame();
+            var enemy = Enemy("MeleeEnemy");
+            enemy.enemyCurrentStacks = marks;
+            enemy.currentHealthPoint = health;
+            PlaceAt(enemy.transform.position.x - 1.5f);
+            Key(KeyCode.J, 12);
+            return enemy;
+        }
+
         private static void DieAndWaitForTheButtons()
         {
             Player.DealDamage(Hit(EDamageSource.MeleeAttack, 1000));
@@ -127,11 +139,7 @@ namespace Game.Tests
         [Fact]
         public void Job06_MeleeCombo()
         {
-            NewGame();
-            var enemy = Enemy("MeleeEnemy");
-            enemy.enemyCurrentStacks = 2;
-            PlaceAt(enemy.transform.position.x - 1.5f);
-            Key(KeyCode.J, 12);
+            var enemy = SwingAtMeleeEnemy(2);
 
             Assert.Equal(60 - 20 - 2 * 10, enemy.currentHealthPoint);
             Assert.Equal(2, Player.currentExp);
@@ -180,11 +188,7 @@ namespace Game.Tests
         [Fact]
         public void Job09_LevelUp()
         {
-            NewGame();
-            var enemy = Enemy("MeleeEnemy");
-            enemy.enemyCurrentStacks = 3;
-            PlaceAt(enemy.transform.position.x - 1.5f);
-            Key(KeyCode.J, 12);
+            SwingAtMeleeEnemy(3);
 
             Assert.Equal(4, Player.maxMarkStacks);
             Assert.Equal(4, Player.Marks.Count(m => m.activeSelf));
@@ -225,12 +229,8 @@ namespace Game.Tests
         [Fact]
         public void Job11_EnemyDrops()
         {
-            NewGame();
-            var enemy = Enemy("MeleeEnemy");
-            enemy.currentHealthPoint = 5;
+            var enemy = SwingAtMeleeEnemy(0, 5);
             Player.PlayerRemainStacks = 0;
-            PlaceAt(enemy.transform.position.x - 1.5f);
-            Key(KeyCode.J, 12);
 
             Assert.Equal(State.Death, enemy.currentState);
             Assert.Single(Host.Objects, o => o.name == "SpriteMark(Clone)");
@@ -242,11 +242,7 @@ namespace Game.Tests
         [Fact]
         public void Job12_Devour()
         {
-            NewGame();
-            var enemy = Enemy("MeleeEnemy");
-            enemy.currentHealthPoint = 5;
-            PlaceAt(enemy.transform.position.x - 1.5f);
-            Key(KeyCode.J, 12);
+            var enemy = SwingAtMeleeEnemy(0, 5);
             Player.PlayerRemainStacks = 0;
 
             Key(KeyCode.K);

@@ -83,6 +83,12 @@ namespace Game.Tests
             Assert.Equal(0, Player.needExp);
             Host.Frame();
             Assert.Equal(7, Player.maxMarkStacks);
+            Assert.Equal(7, Player.Marks.Count(m => m.activeSelf));
+
+            // A new game puts the maximum back to 3, and the HUD shows 3 marks again.
+            Manager.GameManager.Instance.resetPlayer();
+            Host.Frame();
+            Assert.Equal(3, Player.Marks.Count(m => m.activeSelf));
         }
 
         [Fact]
