@@ -134,6 +134,10 @@ namespace Game.Tests
             Key(KeyCode.LeftShift, 2);
             Host.Release(KeyCode.D);
             Assert.True(Player.transform.position.x < x + 0.5f);
+
+            PlaceAt(100);
+            Host.Run(2);
+            Assert.Equal(new Vector3(0, 0, -20), Camera.main.transform.position);
         }
 
         [Fact]
