@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Manager;
@@ -71,10 +72,10 @@ namespace Example
             var ui = GameManager.Instance.ui;
             var panels = typeof(UIManager).GetFields().Where(f => f.FieldType == typeof(GameObject))
                 .Select(f => (GameObject)f.GetValue(ui)).Where(p => p != null && p.activeInHierarchy).Select(p => p.name);
-            var lines = new[]
+            var lines = new List<string>
             {
                 $"scene {SceneManager.GetActiveScene().buildIndex} | time x{Time.timeScale} | panels: {string.Join(", ", panels)} | music: {AudioManager.instance.musicSource.clip?.name}",
-            }.ToList();
+            };
 
             var player = GameObject.FindWithTag("Player").GetComponent<PlayerController>();
             lines.Add($"player at {player.transform.position}: health {player.currentHealthPoint}/{player.maxHealthPoint}, " +
