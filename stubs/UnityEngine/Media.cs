@@ -30,13 +30,14 @@ namespace UnityEngine
             set => _volume = Math.Clamp(value, 0f, 1f);
         }
 
-        public void Play() => Console.WriteLine($"[music] {clip?.name}");
+        // Each line names the volume that it plays at: the source's times the listener's.
+        public void Play() => Console.WriteLine($"[music] {clip?.name}, volume {volume * AudioListener.volume}");
 
         public void Stop()
         {
         }
 
-        public void PlayOneShot(AudioClip oneShot) => Console.WriteLine($"[sound] {oneShot?.name}");
+        public void PlayOneShot(AudioClip oneShot) => Console.WriteLine($"[sound] {oneShot?.name}, volume {volume * AudioListener.volume}");
     }
 
     public class Sprite : Object

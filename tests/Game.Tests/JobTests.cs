@@ -371,7 +371,7 @@ namespace Game.Tests
             Assert.True(boss.bossHealthBar.gameObject.activeInHierarchy);
             Host.Run(600);
             var attacks = Said().Split('\n').Where(l => l.StartsWith("[sound] Lighting")).ToArray();
-            Assert.Equal(new[] { "[sound] LightingBallSound", "[sound] LightingSound", "[sound] LightingBallSound" }, attacks.Take(3));
+            Assert.Equal(new[] { "[sound] LightingBallSound", "[sound] LightingSound", "[sound] LightingBallSound" }, attacks.Select(a => a.Split(',')[0]).Take(3));
 
             boss.TakeDamage(200);
             Host.Run(2);
