@@ -211,7 +211,8 @@ namespace Example
             unit.projectileCollection = projectiles;
             player.AddComponent<BaseUnitAnimator>();
 
-            // Melee attacks hit in AttackAnimEvent(0), ranged ones shoot in AttackAnimEvent(1).
+            // Melee attacks hit in AttackAnimEvent(0), ranged ones shoot in AttackAnimEvent(1). The
+            // combo goes on to the next attack where J has cleared NeedBuffer by the clip's end.
             RuntimeAnimatorController Stance(int mask) => new RuntimeAnimatorController
             {
                 animationClips = new[]
@@ -219,9 +220,15 @@ namespace Example
                     Clip("Idle", 1, true),
                     Clip("Attack0", 0.4f, false, At(0.15f, "AttackAnimEvent", mask), At(0.3f, "SetBufferTrue")),
                     Clip("Attack1", 0.4f, false, At(0.15f, "AttackAnimEvent", mask), At(0.3f, "SetBufferTrue")),
+                    Clip("Attack_plus", 0.5f, false, At(0.2f, "AttackAnimEvent", mask)),
                     Clip("JumpStart", 0.3f),
                     Clip("ChangeState", 0.5f, false, At(0.5f, "ChangeOver")),
                     Clip("Die", 1),
+                },
+                transitions = new[]
+                {
+                    new AnimatorTransition { from = "Attack0", to = "Attack1", parameter = "NeedBuffer", value = false },
+                    new AnimatorTransition { from = "Attack1", to = "Attack_plus", parameter = "NeedBuffer", value = false },
                 }
             };
             var controller = player.AddComponent<PlayerController>();

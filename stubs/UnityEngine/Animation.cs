@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: the animator. It plays one clip at a time from its controller,
-// sends each clip event as its time passes, and goes back to the first clip when a clip that does
-// not loop ends. There are no transitions.
+// sends each clip event as its time passes, and when a clip that does not loop ends, takes the
+// controller's first transition from it whose bool parameter has the value that it needs, or else
+// goes back to the first clip.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,6 +25,16 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips = Array.Empty<AnimationClip>();
+        public AnimatorTransition[] transitions = Array.Empty<AnimatorTransition>();
+    }
+
+    /// <summary>From the end of one clip to another, while a bool parameter (false if never set) has a value.</summary>
+    public class AnimatorTransition
+    {
+        public string from;
+        public string to;
+        public string parameter;
+        public bool value;
     }
 
     public struct AnimatorStateInfo
@@ -119,6 +130,8 @@ namespace UnityEngine
                 _time -= clip.length;
                 _fired = new HashSet<AnimationEvent>();
             }
+            else if (_controller.transitions.FirstOrDefault(t => t.from == clip.name && _bools.GetValueOrDefault(t.parameter) == t.value) is { } next)
+                Play(next.to, 0, 0f);
             else
                 Rebind();
         }

@@ -13,6 +13,7 @@ namespace Game.Tests
     public class JobTests : World
     {
         private static string Music => AudioManager.instance.musicSource.clip.name;
+        private static string PlayerClip => Player.BaseUnit.animator.GetCurrentAnimatorClipInfo(0)[0].clip.name;
 
         private static Boss EnterBossFight()
         {
@@ -143,12 +144,27 @@ namespace Game.Tests
         [Fact]
         public void Job06_MeleeCombo()
         {
-            var enemy = SwingAtMeleeEnemy(2);
+            var enemy = SwingAtMeleeEnemy(2, 100);
 
-            Assert.Equal(60 - 20 - 2 * 10, enemy.currentHealthPoint);
+            Assert.Equal(100 - 20 - 2 * 10, enemy.currentHealthPoint);
             Assert.Equal(2, Player.currentExp);
             Assert.Equal(0, enemy.enemyCurrentStacks);
             Assert.Contains(Host.Objects, o => o.name == "Slash(Clone)");
+
+            // J again after each SetBufferTrue carries the combo on; after it ends, J starts again.
+            Host.Run(8);
+            Key(KeyCode.J);
+            Host.Run(6);
+            Assert.Equal("Attack1", PlayerClip);
+            Host.Run(12);
+            Assert.Equal(60 - 30, enemy.currentHealthPoint);
+            Host.Run(8);
+            Key(KeyCode.J);
+            Host.Run(6);
+            Assert.Equal("Attack_plus", PlayerClip);
+            Host.Run(40);
+            Key(KeyCode.J);
+            Assert.Equal("Attack0", PlayerClip);
         }
 
         [Fact]
