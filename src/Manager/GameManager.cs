@@ -183,6 +183,7 @@ namespace Manager
 
         public void resetPlayer()
         {
+            RevivePlayer();
             _player.GetComponent<PlayerController>().maxMarkStacks = 3;
             _player.GetComponent<PlayerController>().PlayerRemainStacks = 3;
             _player.GetComponent<PlayerController>().currentHealthPoint = 100;

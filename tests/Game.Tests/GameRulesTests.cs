@@ -28,6 +28,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ANewGameAfterADeathStartsWithTheLivingPlayer()
+        {
+            NewGame();
+            Player.DealDamage(Hit(EDamageSource.MeleeAttack, 1000));
+            Host.Run(180);
+            Click("MainMenu");
+            Host.Run(2);
+            Click("StartGame");
+            Click("NewGame");
+            Host.Run(2);
+            Key(KeyCode.D, 30);
+
+            Assert.True(Player.isAlive);
+            Assert.True(Player.transform.position.x > 2);
+        }
+
+        [Fact]
         public void PauseIsRefusedOnceTheGameIsFinished()
         {
             NewGame();
