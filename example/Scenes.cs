@@ -285,7 +285,7 @@ namespace Example
             var bullet = Obj(name + "Bullet", prefabs);
             Box(bullet, 0.5f, 0.3f, true);
             Body(bullet, RigidbodyType2D.Kinematic);
-            var bulletParent = bullet.AddComponent<BulletParent>();
+            var bulletParent = bullet.AddComponent<EnemyBullet>();
             bulletParent.originSpeed = 6;
             bulletParent.maxSpeed = 6;
             bulletParent.maxRange = 10;

@@ -135,6 +135,11 @@ namespace Game.Tests
             var x = bullet.position.x;
             Host.Run(5);
             Assert.True(bullet.position.x < x);
+
+            // The shot reaches the player and takes the bullet's damage.
+            Host.Run(60);
+            Assert.True(bullet == null);
+            Assert.Equal(100 - 10, Player.currentHealthPoint);
         }
     }
 }
