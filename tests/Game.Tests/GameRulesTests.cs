@@ -17,8 +17,7 @@ namespace Game.Tests
         public void RetryWithNoSaveGoesBackToTheMenu()
         {
             NewGame();
-            Player.DealDamage(Hit(EDamageSource.MeleeAttack, 1000));
-            Host.Run(180);
+            DieAndWaitForTheButtons();
             Click("Retry");
             Host.Run(2);
 
@@ -31,8 +30,7 @@ namespace Game.Tests
         public void ANewGameAfterADeathStartsWithTheLivingPlayer()
         {
             NewGame();
-            Player.DealDamage(Hit(EDamageSource.MeleeAttack, 1000));
-            Host.Run(180);
+            DieAndWaitForTheButtons();
             Click("MainMenu");
             Host.Run(2);
             Click("StartGame");

@@ -35,12 +35,6 @@ namespace Game.Tests
             return enemy;
         }
 
-        private static void DieAndWaitForTheButtons()
-        {
-            Player.DealDamage(Hit(EDamageSource.MeleeAttack, 1000));
-            Host.Run(180);
-        }
-
         [Fact]
         public void Job01_Menu()
         {

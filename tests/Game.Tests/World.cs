@@ -70,6 +70,13 @@ namespace Game.Tests
             Host.Run(2);
         }
 
+        /// <summary>A deadly hit, then the wait until the death panel's buttons show.</summary>
+        protected static void DieAndWaitForTheButtons()
+        {
+            Player.DealDamage(Hit(EDamageSource.MeleeAttack, 1000));
+            Host.Run(180);
+        }
+
         /// <summary>Places the player, by default standing on the floor of level 1, and runs two frames.</summary>
         protected static void PlaceAt(float x, float y = 1.5f)
         {
