@@ -157,6 +157,13 @@ namespace Manager
             Loading.SetActive(true);
             var gameManager = GameManager.Instance;
             var saveObj = gameManager.TryLoad();
+            // Without a save, continue stays in the main menu.
+            if (saveObj == null)
+            {
+                Loading.SetActive(false);
+                mainMenuCanvas.SetActive(true);
+                return;
+            }
             gameManager.LoadGameInfo(saveObj);
             // Revive runs right away, before the async scene load completes.
             gameManager.RevivePlayer();
@@ -253,6 +260,7 @@ namespace Manager
             // Without a save, retry falls back to the main menu.
             if (saveObj == null)
             {
+                Loading.SetActive(false);
                 MainManuBtn();
                 return;
             }

@@ -24,6 +24,7 @@ namespace Game.Tests
             Assert.Equal(0, Scene);
             Assert.True(Ui.mainMenuCanvas.activeInHierarchy);
             Assert.False(Ui.deathPanel.activeInHierarchy);
+            Assert.False(Ui.Loading.activeInHierarchy);
         }
 
         [Fact]

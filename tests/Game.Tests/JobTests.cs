@@ -279,7 +279,12 @@ namespace Game.Tests
         [Fact]
         public void Job14_Continue()
         {
-            NewGame();
+            Key(KeyCode.K);
+            Click("StartGame");
+            Click("Continue");
+            Assert.False(Ui.Loading.activeInHierarchy);
+            Click("NewGame");
+            Host.Run(2);
             PlaceAt(60);
             DieAndWaitForTheButtons();
             Click("MainMenu");
