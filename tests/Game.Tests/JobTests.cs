@@ -397,8 +397,13 @@ namespace Game.Tests
             Host.Run(200);
             Assert.False(boss.invincible);
 
-            boss.TakeDamage(1000);
+            boss._idleTimer = boss._idleTime;
+            var beforeTheKill = Said().Length;
+            boss.TakeDamage(100);
             Host.Run(100);
+            var afterTheKill = Said().Substring(beforeTheKill).Split('\n');
+            Assert.Single(afterTheKill, l => l.StartsWith("[sound] BossDeathSound"));
+            Assert.DoesNotContain(afterTheKill, l => l.StartsWith("[sound] Lighting"));
             Assert.True(Manager.GameManager.Instance.isFinished);
             Assert.True(Ui.creatorPanel2.activeInHierarchy);
         }

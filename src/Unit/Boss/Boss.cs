@@ -56,6 +56,9 @@ namespace Unit.Boss
         void Update()
         {
             UpdateHUD();
+            // Death, in UpdateHUD, turns the boss off: a dead boss attacks no more.
+            if (!enabled)
+                return;
 
 
             // The lock set after an attack is released only once the animator has returned to
@@ -153,8 +156,7 @@ namespace Unit.Boss
         }
 
         /// <summary>
-        /// Also checks for death each frame, so Death runs on every frame while health is at or
-        /// below zero.
+        /// Also checks for death; Death turns the boss's updates off, so it runs once.
         /// </summary>
         void UpdateHUD()
         {
@@ -234,6 +236,7 @@ namespace Unit.Boss
             AudioManager.instance.PlayBossDeathSound();
             _animator.Play("Die");
             Destroy(bossHUD);
+            enabled = false;
         }
 
         public void DieFuc()
