@@ -116,9 +116,8 @@ namespace Manager
         {
             _currentSavePoint = savePoint;
             var playerController = _player.GetComponent<PlayerController>();
-            // The scene index stored is the loaded-scene count, which LoadGameInfo later loads as
-            // a build index.
-            var saveObj = new Util.SaveObj(_currentGameTime, SceneManager.loadedSceneCount,
+            // The scene stored is the active scene's build index, which LoadGameInfo later loads.
+            var saveObj = new Util.SaveObj(_currentGameTime, SceneManager.GetActiveScene().buildIndex,
                 _currentSavePoint, playerController.maxMarkStacks, 
                 playerController.currentExp, playerController.needExp, playerController.levelInterval);
             TrySave(saveObj);
