@@ -320,7 +320,7 @@ namespace Unit.Enemy
                 {
                     var o1 = meleeTriggerEnter[i];
                     var baseController = o1.GetComponent<BaseUnitController>();
-                    if (baseController.GetComponent<Player.Player>() == null) return;
+                    if (baseController.GetComponent<Player.Player>() == null) continue;
 
                     var damageInfo = DamageInfo.DamageInfoConstructor(gameObject.transform,
                         EDamageSource.MeleeAttack, meleeAttackDamage[0]);
