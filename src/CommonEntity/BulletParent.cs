@@ -95,10 +95,9 @@ namespace CommonEntity
                 // While below maxSpeed the step is v·dt + ½·a·dt². At v=10, a=20 and dt=0.02 that
                 // gives 0.2 + 0.004 = 0.204.
                 var distance =  currentSpeed <= maxSpeed ? currentSpeed * Time.deltaTime +0.5f * accelerate * Time.deltaTime * Time.deltaTime : currentSpeed * Time.deltaTime;
-                // flipX mirrors the step for a bullet facing left. transform.rotation.y is a
-                // quaternion component, not an angle; at zero rotation the bullet moves along x
-                // only.
-                transform.position += new Vector3(flipX * distance * Mathf.Cos(transform.rotation.y), flipX * distance * Mathf.Sin(transform.rotation.y), 0);
+                // flipX mirrors the step for a bullet facing left. The bullet flies at its turn
+                // about z; at zero rotation it moves along x only.
+                transform.position += new Vector3(flipX * distance * Mathf.Cos(transform.eulerAngles.z * Mathf.Deg2Rad), flipX * distance * Mathf.Sin(transform.eulerAngles.z * Mathf.Deg2Rad), 0);
 
                 // A negative accelerate is never applied to the speed, but it still shortens the
                 // step on line 90.
@@ -135,7 +134,8 @@ namespace CommonEntity
                 Destroy(gameObject);
             }
 
-            // With a target set, only that transform is hit. With no target, only a Player is hit.
+            // With a target set (an enemy's shot), only that transform is hit. With no target (the
+            // player's shot), any unit but a Player is hit.
             if (!other.transform.Equals(target) && !(target == null && other.GetComponent<Unit.Player.Player>() == null)) return;
             
             if (other.GetComponent<BaseUnitController>() == null) return;

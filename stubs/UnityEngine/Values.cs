@@ -28,6 +28,19 @@ namespace UnityEngine
             set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
 
+        /// <summary>The x, y and z degrees, each from 0 to 360, that Quaternion.Euler turns into rotation.</summary>
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                var q = rotation;
+                float Degrees(float radians) => (radians * 180f / MathF.PI + 360f) % 360f;
+                return new Vector3(Degrees(MathF.Asin(Math.Clamp(2 * (q.w * q.x - q.y * q.z), -1f, 1f))),
+                    Degrees(MathF.Atan2(2 * (q.x * q.z + q.w * q.y), 1 - 2 * (q.x * q.x + q.y * q.y))),
+                    Degrees(MathF.Atan2(2 * (q.x * q.y + q.w * q.z), 1 - 2 * (q.x * q.x + q.z * q.z))));
+            }
+        }
+
         internal Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
         public int childCount => children.Count;
@@ -221,6 +234,8 @@ namespace UnityEngine
 
     public static class Mathf
     {
+        public const float Deg2Rad = MathF.PI / 180f;
+
         public static float Abs(float f) => MathF.Abs(f);
         public static float Min(float a, float b) => MathF.Min(a, b);
         public static int Min(int a, int b) => Math.Min(a, b);

@@ -11,7 +11,7 @@ namespace Game.Tests
     public class ContactRulesTests : World
     {
         [Fact]
-        public void PlayerBulletThatMeetsNothingIsGoneAfterMaxRange()
+        public void PlayerBulletFliesAtItsTurnAndIsGoneAfterMaxRange()
         {
             NewGame();
             var bullet = Object.Instantiate(Player.BaseUnit.bullet, new Vector3(0, 20, 0), Quaternion.identity);
@@ -25,6 +25,11 @@ namespace Game.Tests
 
             Assert.True(bullet == null);
             Assert.InRange(reached, maxRange - 0.5f, maxRange + 0.5f);
+
+            var turnedUp = Object.Instantiate(Player.BaseUnit.bullet, new Vector3(0, 20, 0), Quaternion.Euler(0, 0, 90));
+            Host.Run(30);
+            Assert.Equal(0, turnedUp.transform.position.x, 1);
+            Assert.True(turnedUp.transform.position.y > 23);
         }
 
         [Fact]
