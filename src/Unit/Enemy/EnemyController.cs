@@ -367,8 +367,8 @@ namespace Unit.Enemy
 
             LeftRightCheck();
 
-            // 怪物所在的地点距离它的原始位置非常近的时候（0.1 以内），怪物就会回到 Idle 状态
-            if (Math.Abs(originalPosition.x - transform.position.x) <= 0.1)
+            // 怪物归位时，所在的地点距离它的原始位置非常近的时候（0.1 以内），怪物就会回到 Idle 状态
+            if (HateTarget == null && Math.Abs(originalPosition.x - transform.position.x) <= 0.1)
             {
                 currentState = State.Idle;
                 HateTarget = playerTransform;
@@ -459,7 +459,7 @@ namespace Unit.Enemy
         protected override void PostBeHit(DamageInfo damageInfo)
         {
             // Knockback pushes away from the player.
-            float f = playerTransform.position.x > transform.position.x ? -0.2f : RayDistance;
+            float f = playerTransform.position.x > transform.position.x ? -0.2f : 0.2f;
             Rigidbody.AddForce(new Vector2(f, 0f));
             base.PostBeHit(damageInfo);
         }
