@@ -56,9 +56,8 @@ public class BossBullet : MonoBehaviour
             transform.position = Vector3.MoveTowards(transform.position, _player.position, _speed * Time.deltaTime);
         }
         else {
-            // The direction is recomputed every frame, so the bullet still steers. The velocity
-            // has magnitude 1.
-            _rb.velocity = (_player.transform.position - _tf.position).normalized;
+            // The direction is recomputed every frame, so the bullet still steers at _speed.
+            _rb.velocity = (_player.transform.position - _tf.position).normalized * _speed;
         }
     }
 

@@ -13,9 +13,8 @@ namespace CommonEntity
             float randTransX = Random.Range(-0.5f, 0.5f);
             float randTransY = Random.Range(-0.8f, 0f);
             transform.position = new Vector3(transform.position.x + randTransX, transform.position.y + randTransY, 0);
-            // The random value is written straight into the quaternion z component, so the
-            // resulting rotation is not randRotate degrees.
-            transform.rotation = new Quaternion(transform.rotation.x, transform.rotation.y, randRotate, transform.rotation.w);
+            // The debris turns randRotate degrees about z.
+            transform.rotation = Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, randRotate);
         }
 
         /// <summary>

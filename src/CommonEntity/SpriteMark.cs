@@ -99,11 +99,10 @@ namespace CommonEntity
             var uuu = u * u * u;
             var ttt = t * t * t;
         
-            // The coefficients differ from a standard Bernstein basis, and the endpoint is the
-            // player's live position.
-            var p = uu * p0;
-            p += 2 * uuu * p1;
-            p += u * tt * p2;
+            // A cubic Bezier whose endpoint is the player's live position.
+            var p = uuu * p0;
+            p += 3 * uu * t * p1;
+            p += 3 * u * tt * p2;
             p += ttt * _player.position;
         
             return p;

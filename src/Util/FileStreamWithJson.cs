@@ -29,8 +29,8 @@ namespace Util
             var saveObject = new SaveObj(0f, 0, 0, 0, 0, 0, 0);
             if (File.Exists(filePath))
             {
-                var fileStream = new FileStream(filePath, FileMode.Open);
-                var sr = new StreamReader(fileStream);
+                using var fileStream = new FileStream(filePath, FileMode.Open);
+                using var sr = new StreamReader(fileStream);
                 var jsondata = sr.ReadToEnd();
                 JsonUtility.FromJsonOverwrite(jsondata, saveObject);
                 sr.Close();
@@ -52,8 +52,8 @@ namespace Util
             var saveObject = new SaveObj(0f, 0, 0, 0, 0, 0,0);
             if (File.Exists(filePath))
             {
-                var fileStream = new FileStream(filePath, FileMode.Open);
-                var sr = new StreamReader(fileStream);
+                using var fileStream = new FileStream(filePath, FileMode.Open);
+                using var sr = new StreamReader(fileStream);
                 var jsondata = sr.ReadToEnd();
                 JsonUtility.FromJsonOverwrite(jsondata, saveObject);
                 sr.Close();

@@ -31,8 +31,9 @@ namespace Unit.Boss
 
         private void OnTriggerExit2D(Collider2D other)
         {
-            // Clears on any collider leaving, even one that was not the stored unit.
-            _playerController = null;
+            // Clears only when the stored unit leaves.
+            if (other.GetComponent<BaseUnitController>() == _playerController)
+                _playerController = null;
         }
 
         public void HitPlayer()
