@@ -31,12 +31,12 @@ namespace CommonEntity
                 if (attacker.MinusStacks())
                 {
                     bossTarget.TakeDamageRanged(damage);
-                    var slashInstant = Instantiate(slash, bossTarget.transform.position, bossTarget.transform.rotation);
+                    Instantiate(slash, bossTarget.transform.position, bossTarget.transform.rotation);
                     Destroy(gameObject);
                 }
                 else
                 {
-                    var slashInstant = Instantiate(slash, bossTarget.transform.position, bossTarget.transform.rotation);
+                    Instantiate(slash, bossTarget.transform.position, bossTarget.transform.rotation);
                     bossTarget.TakeDamage(damage);
                     Destroy(gameObject);
                 }
@@ -59,7 +59,7 @@ namespace CommonEntity
                 // this one.
                 damagedUnit.CurrentStacksMask++;
             }
-            var slashDamageInstant = Instantiate(slash, damagedUnit.transform.position, damagedUnit.transform.rotation);
+            Instantiate(slash, damagedUnit.transform.position, damagedUnit.transform.rotation);
             Destroy(gameObject);
         }
     }

@@ -30,7 +30,6 @@ namespace Manager
             var buildIndex = SceneManager.GetActiveScene().buildIndex;
             if (buildIndex == 2)
             {
-                var boss = GameObject.FindWithTag("Boss");
                 mainCamera.transform.position = new Vector3(0f, 0f, -20f);
                 return;
             }
@@ -56,7 +55,6 @@ namespace Manager
                 return;
 
             playerTransform = playerGameObject.transform;
-            var disY = Math.Abs(_latestPositionY - playerTransform.position.y);
 
             // Follows the player directly, one unit above, at z = -20.
             mainCamera.transform.position = new Vector3(playerTransform.position.x,

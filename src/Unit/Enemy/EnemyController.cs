@@ -318,8 +318,7 @@ namespace Unit.Enemy
             {
                 for (var i = meleeTriggerEnter.Count - 1; i >= 0; i--)
                 {
-                    var o1 = meleeTriggerEnter[i];
-                    var baseController = o1.GetComponent<BaseUnitController>();
+                    var baseController = meleeTriggerEnter[i].GetComponent<BaseUnitController>();
                     if (baseController.GetComponent<Player.Player>() == null) continue;
 
                     var damageInfo = DamageInfo.DamageInfoConstructor(gameObject.transform,

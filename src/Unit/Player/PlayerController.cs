@@ -313,8 +313,7 @@ namespace Unit.Player
         {
             if (_isFirstAttack)
             {
-                var s = "Attack" + _currentAttackTime;
-                BaseUnitAnimator.ForcePlayAnimation(s);
+                BaseUnitAnimator.ForcePlayAnimation("Attack" + _currentAttackTime);
 
                 _isFirstAttack = false;
             }
@@ -453,11 +452,10 @@ namespace Unit.Player
         {
             for (var i = devourTriggerEnter.Count - 1; i >= 0; i--)
             {
-                var o1 = devourTriggerEnter[i];
                 nowDevourCooldown = true;
                 devourTimer = devourCooldown;
 
-                Destroy(o1);
+                Destroy(devourTriggerEnter[i]);
 
                 AddStacks(1);
             }
