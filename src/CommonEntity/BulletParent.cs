@@ -123,7 +123,7 @@ namespace CommonEntity
             if (other == null) return;
             // Boss hits run before the target filter below, so any bullet damages any boss it
             // touches.
-            if (other.GetComponent<Unit.Boss.Boss>()!=null && other.GetComponent<Unit.Boss.Boss>())
+            if (other.GetComponent<Unit.Boss.Boss>()!=null)
             {
                 DealDamage(other.transform);
             }

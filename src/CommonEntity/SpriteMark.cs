@@ -48,8 +48,8 @@ namespace CommonEntity
             {
                 // The extents are cast to int, so offsets are whole numbers and the upper bound is
                 // excluded. Extents below 1 collapse to the center.
-                var temp = bounds.center + new Vector3((float)_random.Next((int)-bounds.extents.x, (int)bounds.extents.x), 
-                    (float)_random.Next((int)-bounds.extents.y, (int)bounds.extents.y), 0);
+                var temp = bounds.center + new Vector3(_random.Next((int)-bounds.extents.x, (int)bounds.extents.x), 
+                    _random.Next((int)-bounds.extents.y, (int)bounds.extents.y), 0);
 
                 // This retries until each point lies at or to the right of the previous one. If
                 // the range allows no such value, it loops forever.

@@ -513,7 +513,6 @@ namespace Unit.Player
             // 碰撞到地面，重置跳跃状态
             if (other != null
                 && other.transform.GetComponentInChildren<Environment.Ground>() != null
-                && other.transform.GetComponentInChildren<Environment.Ground>() != null
                 && IsGrounded())
             {
                 nowJumping = false;
@@ -531,7 +530,6 @@ namespace Unit.Player
             if (_canTest
                 && other != null
                 && other.transform.GetComponentInChildren<Environment.Ground>() != null
-                && other.transform.GetComponentInChildren<Environment.Ground>() != null
                 && IsGrounded())
             {
                 nowJumping = false;
@@ -543,7 +541,6 @@ namespace Unit.Player
             // Catches landings the enter callback missed, when the ground check only passes after
             // contact began.
             if (other != null
-                && other.transform.GetComponentInChildren<Environment.Ground>() != null
                 && other.transform.GetComponentInChildren<Environment.Ground>() != null
                 && !isGrounded
                 && IsGrounded())
