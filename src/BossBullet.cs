@@ -63,13 +63,13 @@ public class BossBullet : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D collision) {
         if (collision.CompareTag("Player")) {
-            PlayerController temp = collision.GetComponent<PlayerController>();
+            PlayerController playerController = collision.GetComponent<PlayerController>();
 
             // 플레이어가 겹쳤다면, 데미지를 적용시키고
             // 곧바로 오브젝트를 파괴한다.
-            if (temp != null) {
+            if (playerController != null) {
                 DamageInfo info = DamageInfo.DamageInfoConstructor(transform, EDamageSource.Projectile, damage);
-                temp.DealDamage(info);
+                playerController.DealDamage(info);
             }
 
             // Any collider tagged "Player" destroys the bullet, even one with no PlayerController.

@@ -48,12 +48,12 @@ namespace CommonEntity
             {
                 // The extents are cast to int, so offsets are whole numbers and the upper bound is
                 // excluded. Extents below 1 collapse to the center.
-                var temp = bounds.center + new Vector3(_random.Next((int)-bounds.extents.x, (int)bounds.extents.x), 
+                var point = bounds.center + new Vector3(_random.Next((int)-bounds.extents.x, (int)bounds.extents.x), 
                     _random.Next((int)-bounds.extents.y, (int)bounds.extents.y), 0);
 
                 // This retries until each point lies at or to the right of the previous one. If
                 // the range allows no such value, it loops forever.
-                if (i > 0 && temp.x < controlPoints[i - 1].position.x)
+                if (i > 0 && point.x < controlPoints[i - 1].position.x)
                 {
                     i--;
                     continue;
@@ -61,7 +61,7 @@ namespace CommonEntity
 
                 // The control points are separate scene objects and are destroyed only on pickup.
                 controlPoints[i] = new GameObject("ControlPoint").transform;
-                controlPoints[i].position = temp;
+                controlPoints[i].position = point;
             }
         }
 

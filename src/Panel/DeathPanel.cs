@@ -12,8 +12,8 @@ namespace Panel
         /// <summary>
         /// Fades in over three seconds; alpha and scale both track the elapsed fraction.
         /// </summary>
-        float _timeSequence = 0.01f;
-        readonly float _timeSequencer = 3;
+        float _fadeTimer = 0.01f;
+        readonly float _fadeTime = 3;
         const float Tolerance = 0.1f;
         public GameObject retryBtn;
         public GameObject mainMenuBtn;
@@ -27,22 +27,22 @@ namespace Panel
         // Update is called once per frame
         void Update()
         {
-            if (_timeSequence < _timeSequencer)
+            if (_fadeTimer < _fadeTime)
             {
-                _timeSequence += Time.deltaTime;
-                if (_timeSequence >= _timeSequencer)
+                _fadeTimer += Time.deltaTime;
+                if (_fadeTimer >= _fadeTime)
                 {
                     // Clamped so the ratio below never exceeds 1.
-                    _timeSequence = _timeSequencer;
+                    _fadeTimer = _fadeTime;
                 }
             }
 
-            var rpm = _timeSequence / _timeSequencer; //overflow安全气囊
-            deathImage.color = new Color(0f, 0f, 0f, 1f * rpm);
-            panelImage.transform.localScale = new Vector3(1f * rpm, 1f * rpm, 1f * rpm);
+            var progress = _fadeTimer / _fadeTime; //overflow安全气囊
+            deathImage.color = new Color(0f, 0f, 0f, 1f * progress);
+            panelImage.transform.localScale = new Vector3(1f * progress, 1f * progress, 1f * progress);
 
             // Buttons appear once the fade is within 0.1 of finished, about 2.7 s in.
-            if (Math.Abs(rpm - 1f) < Tolerance)
+            if (Math.Abs(progress - 1f) < Tolerance)
             {
                 retryBtn.SetActive(true);
                 mainMenuBtn.SetActive(true);

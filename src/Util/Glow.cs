@@ -5,15 +5,15 @@ namespace Util
     public class Glow : MonoBehaviour
     {
         private float _timer = 0f;
-        private const float Time = 0.5f;
+        private const float Interval = 0.5f;
         public GameObject glow;
 
         void Update()
         {
             // Toggles only after half a second builds up, so the glow flips twice per second.
-            if (_timer < Time)
+            if (_timer < Interval)
             {
-                _timer += UnityEngine.Time.deltaTime;
+                _timer += Time.deltaTime;
                 return;
             }
 

@@ -20,10 +20,10 @@ namespace CommonEntity.Volume
        {
           if (other.transform.GetComponent<Player>() != null)
           {
-             var temp = SceneManager.LoadSceneAsync(SceneManager.GetActiveScene().buildIndex+1);
+             var operation = SceneManager.LoadSceneAsync(SceneManager.GetActiveScene().buildIndex+1);
              // After loading, the player is moved to PlayerStart, which only works if the player
              // object survives the scene load.
-             temp.completed += operation =>
+             operation.completed += operation =>
              {
                 GameObject.FindWithTag("Player").transform.position = GameObject.FindWithTag("PlayerStart").transform.position;
              };

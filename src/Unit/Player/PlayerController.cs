@@ -144,15 +144,15 @@ namespace Unit.Player
                 Marks[i].SetActive(true);
 
             // 开启role当前拥有数量的 Mark
-            var i1 = PlayerRemainStacks;
+            var stacksRemain = PlayerRemainStacks;
             // Ticks the first PlayerRemainStacks toggles and clears the rest, e.g. 3 remaining
             // stacks with 7 slots ticks slots 0-2.
             for (var i = 0; i < Marks.Length; ++i)
             {
-                if (i1 > 0)
+                if (stacksRemain > 0)
                 {
                     MarksT[i].isOn = true;
-                    --i1;
+                    --stacksRemain;
                 }
                 else
                     MarksT[i].isOn = false;
@@ -345,8 +345,8 @@ namespace Unit.Player
                 // itself from meleeTriggerEnter.
                 for (var i = meleeTriggerEnter.Count - 1; i >= 0; i--)
                 {
-                    var o1 = meleeTriggerEnter[i];
-                    var boss = o1.GetComponent<Boss.Boss>();
+                    var target = meleeTriggerEnter[i];
+                    var boss = target.GetComponent<Boss.Boss>();
                     if (boss != null)
                     {
                         // A boss ends the whole swing: any other targets in range this swing are
@@ -354,11 +354,11 @@ namespace Unit.Player
                         if (boss.invincible) return;
                         currentExp += boss._marks;
                         boss.TakeDamageMelee(meleeAttackDamage[_currentAttackTime]);
-                        Instantiate(slash, o1.transform.position, o1.transform.rotation);
+                        Instantiate(slash, target.transform.position, target.transform.rotation);
                         return;
                     }
 
-                    var baseController = o1.GetComponent<BaseUnitController>();
+                    var baseController = target.GetComponent<BaseUnitController>();
                     // 目标身上的 Mark 层数提供额外伤害
                     var extraDamage = baseController.enemyCurrentStacks * markDamage;
                     var damageInfo = DamageInfo.DamageInfoConstructor(gameObject.transform,
@@ -368,7 +368,7 @@ namespace Unit.Player
                     // yields no more.
                     currentExp += baseController.CurrentStacksMask;
                     baseController.CurrentStacksMask = 0;
-                    Instantiate(slash, o1.transform.position, o1.transform.rotation);
+                    Instantiate(slash, target.transform.position, target.transform.rotation);
                 }
             }
 
