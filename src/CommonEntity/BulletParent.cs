@@ -100,7 +100,7 @@ namespace CommonEntity
                 transform.position += new Vector3(flipX * distance * Mathf.Cos(transform.eulerAngles.z * Mathf.Deg2Rad), flipX * distance * Mathf.Sin(transform.eulerAngles.z * Mathf.Deg2Rad), 0);
 
                 // A negative accelerate is never applied to the speed, but it still shortens the
-                // step on line 90.
+                // step above.
                 if (currentSpeed <= maxSpeed && accelerate>=0)
                 {
                     currentSpeed += accelerate * Time.deltaTime;
