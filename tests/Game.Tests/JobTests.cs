@@ -224,6 +224,8 @@ namespace Game.Tests
             Assert.Equal(State.Idle, enemy.currentState);
             Assert.True(wandered > 0.2f);
 
+            // The ranged enemy would see the player there when the guard has wandered right.
+            Object.Destroy(Enemy("RangedEnemy").gameObject);
             PlaceAt(enemy.transform.position.x + 4);
             for (var frame = 0; frame < 120 && enemy.currentState == State.Idle; frame++)
                 Host.Frame();
