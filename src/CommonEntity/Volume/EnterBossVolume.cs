@@ -20,10 +20,10 @@ namespace CommonEntity.Volume
        {
           if (other.transform.GetComponent<Player>() != null)
           {
-             var operation = SceneManager.LoadSceneAsync(SceneManager.GetActiveScene().buildIndex+1);
+             var loading = SceneManager.LoadSceneAsync(SceneManager.GetActiveScene().buildIndex+1);
              // After loading, the player is moved to PlayerStart, which only works if the player
              // object survives the scene load.
-             operation.completed += operation =>
+             loading.completed += operation =>
              {
                 GameObject.FindWithTag("Player").transform.position = GameObject.FindWithTag("PlayerStart").transform.position;
              };
