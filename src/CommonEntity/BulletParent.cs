@@ -97,7 +97,8 @@ namespace CommonEntity
                 var distance =  currentSpeed <= maxSpeed ? currentSpeed * Time.deltaTime +0.5f * accelerate * Time.deltaTime * Time.deltaTime : currentSpeed * Time.deltaTime;
                 // flipX mirrors the step for a bullet facing left. The bullet flies at its turn
                 // about z; at zero rotation it moves along x only.
-                transform.position += new Vector3(flipX * distance * Mathf.Cos(transform.eulerAngles.z * Mathf.Deg2Rad), flipX * distance * Mathf.Sin(transform.eulerAngles.z * Mathf.Deg2Rad), 0);
+                var turn = transform.eulerAngles.z * Mathf.Deg2Rad;
+                transform.position += new Vector3(flipX * distance * Mathf.Cos(turn), flipX * distance * Mathf.Sin(turn), 0);
 
                 // A negative accelerate is never applied to the speed, but it still shortens the
                 // step above.
